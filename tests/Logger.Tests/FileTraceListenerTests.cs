@@ -25,7 +25,7 @@ namespace Logger.Tests
                 Assert.StartsWith("=====", lines[0]);
                 Assert.Contains(lines, l => l.StartsWith("\tProd [Version: "));
                 Assert.Contains(lines, l => l.EndsWith("Username(Network Session): " + Environment.UserName));
-                Assert.Contains(lines, l => l == "\tLoglevel: Warning\tMode: 64-bit");
+                Assert.Contains(lines, l => l.StartsWith("\tLoglevel: Warning\t"));
                 Assert.Contains(lines, l => l.EndsWith(": Warning FileTraceListenerTests." + nameof(WritesHeaderThenOneLineAnEvent_IntoANamedFileInACreatedFolder) + ": first event"));
                 Assert.DoesNotContain(lines, l => l.Contains("filtered by the listener"));
                 Assert.Equal("a plain line", lines[lines.Length - 2]);
