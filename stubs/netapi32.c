@@ -24,16 +24,14 @@ typedef struct
     uint16_t *wkui1_logon_server;
 } WKSTA_USER_INFO_1;
 
-/* Converts UTF-8 text to UTF-16 at dest, which holds room for strlen(text) + 1 units; returns the
-   unit after the terminating zero. */
-static uint16_t *to_utf16(const char *text, uint16_t *dest)
+/* Converts UTF-8 text to UTF-16 at dest with cd, where dest holds room for strlen(text) + 1 units;
+   returns the unit after the terminating zero. */
+static uint16_t *to_utf16(iconv_t cd, const char *text, uint16_t *dest)
 {
-    iconv_t cd = iconv_open("UTF-16LE", "UTF-8");
     char *in = (char *)text, *out = (char *)dest;
     size_t inLeft = strlen(text), outLeft = inLeft * sizeof(uint16_t);
 
     iconv(cd, &in, &inLeft, &out, &outLeft);
-    iconv_close(cd);
     dest = (uint16_t *)out;
     *dest = 0;
     return dest + 1;
@@ -59,10 +57,12 @@ int NetWkstaUserGetInfo(const char *reserved, int level, void **bufptr)
     {
         return ERROR_NOT_ENOUGH_MEMORY;
     }
+    iconv_t cd = iconv_open("UTF-16LE", "UTF-8");
     info->wkui1_username = (uint16_t *)(info + 1);
-    info->wkui1_logon_domain = to_utf16(user, info->wkui1_username);
-    info->wkui1_logon_server = to_utf16(host, info->wkui1_logon_domain);
-    info->wkui1_oth_domains = to_utf16(host, info->wkui1_logon_server);
+    info->wkui1_logon_domain = to_utf16(cd, user, info->wkui1_username);
+    info->wkui1_logon_server = to_utf16(cd, host, info->wkui1_logon_domain);
+    info->wkui1_oth_domains = to_utf16(cd, host, info->wkui1_logon_server);
+    iconv_close(cd);
     info->wkui1_oth_domains[0] = 0;
     *bufptr = info;
     return NERR_Success;
