@@ -75,9 +75,10 @@ namespace Logger
                 }
                 else
                 {
-                    // A nonzero code becomes an exception, and the ref values are left as they
-                    // were. On success with a null buffer they are also left unchanged.
-                    Marshal.ThrowExceptionForHR(iReturnValue);
+                    // A nonzero code is a Win32 error; as an HRESULT it becomes an exception, and the
+                    // ref values are left as they were. On success with a null buffer they are also
+                    // left unchanged.
+                    Marshal.ThrowExceptionForHR(unchecked((int)0x80070000) | iReturnValue);
                 }
             }
             finally

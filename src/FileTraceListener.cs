@@ -60,6 +60,11 @@ namespace Logger
         private StreamWriter m_writer;
 
         /// <summary>
+        /// Whether a failure to open the log file is being reported
+        /// </summary>
+        private bool m_isReportingOpenFailure = false;
+
+        /// <summary>
         /// FileTraceListener by default write to file directory "C:\logs"
         /// and with default logging level Information
         /// </summary>
@@ -173,7 +178,20 @@ namespace Logger
                 }
                 catch (IOException e)
                 {
-                    System.Diagnostics.Trace.WriteLine(string.Format("Can not open log file {0}\nReason: {1}", logFilePath, e));
+                    // When this listener is also among the Trace listeners, the report comes back
+                    // here and fails again; the flag stops that from recursing without end.
+                    if (!m_isReportingOpenFailure)
+                    {
+                        m_isReportingOpenFailure = true;
+                        try
+                        {
+                            System.Diagnostics.Trace.WriteLine(string.Format("Can not open log file {0}\nReason: {1}", logFilePath, e));
+                        }
+                        finally
+                        {
+                            m_isReportingOpenFailure = false;
+                        }
+                    }
                 }
             }
         }
@@ -353,6 +371,8 @@ namespace Logger
                     this.OpenLogFile();
                     if (m_writer != null)
                     {
+                        // Another process may have written to the shared file since the last write.
+                        m_writer.BaseStream.Seek(0, SeekOrigin.End);
                         m_writer.WriteLine(infoStr);
                     }
                 }
@@ -380,6 +400,7 @@ namespace Logger
                 this.OpenLogFile();
                 if (m_writer != null)
                 {
+                    m_writer.BaseStream.Seek(0, SeekOrigin.End);
                     m_writer.WriteLine(message);
                 }
             }

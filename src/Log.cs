@@ -103,8 +103,13 @@ namespace Logger
         /// <returns>The mapped source level</returns>
         public static SourceLevels StringToLevel(string logLevel)
         {
-            // A null logLevel throws here. Matching ignores case; "Critical" and any unknown
-            // string fall through to DEFAULT_LEVEL.
+            // A null logLevel throws here. Matching ignores case; any unknown string falls
+            // through to DEFAULT_LEVEL.
+            if (logLevel.Equals("Critical", StringComparison.OrdinalIgnoreCase))
+            {
+                return SourceLevels.Critical;
+            }
+
             if (logLevel.Equals("Error", StringComparison.OrdinalIgnoreCase))
             {
                 return SourceLevels.Error;

@@ -45,7 +45,9 @@ namespace Logger
                 // format never hides an abort or interrupt.
                 SmartFolioException.RethrowTerminationException(e);
 
-                // The format was not valid, write the format and args back as text
+                // The format was not valid, write the format and args back as text in place of
+                // what was written before the failure
+                sb.Clear();
                 sb.AppendFormat("Formatting exception.  Format: '{0}', Args: ", format);
 
                 if (args != null)

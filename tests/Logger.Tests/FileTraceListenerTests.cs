@@ -47,6 +47,8 @@ namespace Logger.Tests
                     string text = second.Read();
                     Assert.StartsWith(first + "\r\n" + Environment.NewLine + "=====", text);
                     Assert.EndsWith("second session" + Environment.NewLine, text);
+                    log.Listener.WriteLine("first session again");
+                    Assert.EndsWith("second session" + Environment.NewLine + "first session again" + Environment.NewLine, second.Read());
 
                     string moved = Path.Combine(log.Folder, "moved");
                     second.Listener.LogFolderPath = moved;
@@ -70,6 +72,15 @@ namespace Logger.Tests
 
                 Log.Information("lost");
                 Assert.Equal(string.Empty, log.Listener.LogFilePath);
+                Trace.Listeners.Add(log.Listener);
+                try
+                {
+                    Trace.WriteLine("lost");
+                }
+                finally
+                {
+                    Trace.Listeners.Remove(log.Listener);
+                }
 
                 File.Delete(blocker);
                 Log.Information("kept");

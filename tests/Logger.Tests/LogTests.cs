@@ -57,7 +57,7 @@ namespace Logger.Tests
         {
             Assert.Equal(SourceLevels.Verbose, Log.StringToLevel("vErBoSe"));
             Assert.Equal(SourceLevels.Off, Log.StringToLevel("off"));
-            Assert.Equal(SourceLevels.Information, Log.StringToLevel("Critical"));
+            Assert.Equal(SourceLevels.Information, Log.StringToLevel("Loud"));
             Assert.Throws<NullReferenceException>(() => Log.StringToLevel(null));
         }
 
