@@ -22,7 +22,7 @@ namespace Logger
         private static TraceSource m_traceSource;
 
         /// <summary>
-        /// Name of datasolt for storing operation id
+        /// Data slot for storing the operation id
         /// </summary>
         private static LocalDataStoreSlot m_dataSlot;
 
@@ -156,9 +156,9 @@ namespace Logger
                 return;
             }
 
-            string logMsg = (string) SafeFormat.Format(format, args);
+            string logMsg = SafeFormat.Format(format, args);
 
-            object workflowId = Log.OperationId;
+            object operationId = Log.OperationId;
 
             // Frame 0 is this method, frame 1 is the Critical/Error/... wrapper, and frame 2 is
             // its caller. skipFrames lets helper layers report their own caller instead.
@@ -167,7 +167,7 @@ namespace Logger
 
             // The result reads, for example, "{42} Loader.Run: message". The operation id part is
             // omitted when no operation is set.
-            string msg = string.Format("{0}{1}.{2}: {3}", workflowId == null ? "" : "{" + workflowId + "} ", (method == null || method.DeclaringType == null) ? "<Unknown class>" : method.DeclaringType.Name, 
+            string msg = string.Format("{0}{1}.{2}: {3}", operationId == null ? "" : "{" + operationId + "} ", (method == null || method.DeclaringType == null) ? "<Unknown class>" : method.DeclaringType.Name, 
                 (method == null)? "<Unknown method>" : method.Name, logMsg);
 
             m_traceSource.TraceEvent(traceEventType, 0, msg);
