@@ -226,11 +226,11 @@ namespace Logger
 
             Version v = Assembly.GetExecutingAssembly().GetName().Version;
 
-            string pid = string.Format("{0}_{1}_{2}_{3}", System.DateTime.Now.Year, System.DateTime.Now.Month, System.DateTime.Now.Day, v.ToString());
+            string dateAndVersion = string.Format("{0}_{1}_{2}_{3}", System.DateTime.Now.Year, System.DateTime.Now.Month, System.DateTime.Now.Day, v.ToString());
 
             // m_logFileFormat must contain {0} for the date and version to appear. A bad format
             // throws FormatException, which the IOException handler does not catch.
-            logFilePath = string.Format(m_logFileFormat, pid);
+            logFilePath = string.Format(m_logFileFormat, dateAndVersion);
             
             if (m_logFolderPath != null)
             {
@@ -278,7 +278,7 @@ namespace Logger
             // "Mode" is the bitness of the process; the OS bitness is written above.
             m_writer.WriteLine(string.Format("	Loglevel: {0}	Mode: {1}-bit", this.m_level.ToString(), IntPtr.Size * 8));
             m_writer.WriteLine(string.Empty);
-            m_writer.WriteLine(string.Format("Loaded Assemblies:"));
+            m_writer.WriteLine("Loaded Assemblies:");
             
             foreach (Assembly assemb in assemblies)
             {
@@ -302,12 +302,12 @@ namespace Logger
             try
             {
                 String architecture = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITECTURE");
-                String architect = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITEW6432");
+                String wow64Architecture = Environment.GetEnvironmentVariable("PROCESSOR_ARCHITEW6432");
 
                 // PROCESSOR_ARCHITEW6432 is set for a 32-bit process on 64-bit Windows, so
                 // checking both reports the OS rather than the process. Only amd64 counts as
                 // 64-bit.
-                if (String.Compare(architecture, "amd64", true) == 0 || String.Compare(architect, "amd64", true) == 0)
+                if (String.Compare(architecture, "amd64", true) == 0 || String.Compare(wow64Architecture, "amd64", true) == 0)
                 {
                     is64bits = true;
                 }
