@@ -54,19 +54,19 @@ namespace Logger
                 {
                     try
                     {
-                        StringBuilder sb2 = new StringBuilder();
+                        StringBuilder argsFormat = new StringBuilder();
 
                         for (int i = 0; i < args.Length; i++)
                         {
                             // Builds one quoted placeholder per argument, so the args are still
                             // written when the caller's format did not fit them. For example,
                             // three args give "'{0}', '{1}', '{2}', ".
-                            sb2.Append("'{" + i + "}', ");
+                            argsFormat.Append("'{" + i + "}', ");
                         }
 
                         // If this also fails, for example because an argument's ToString throws,
                         // the text written so far is kept and the args are left out.
-                        sb.AppendFormat(sb2.ToString(), args);
+                        sb.AppendFormat(argsFormat.ToString(), args);
                     }
                     catch (Exception)
                     {
